@@ -1,0 +1,205 @@
+using System;
+using System.Data.SQLite;
+using System.Diagnostics;
+using System.Drawing;
+using System.Runtime.InteropServices;
+using System.Windows.Forms;
+using SystemHelpers;
+
+namespace ChatAsst
+{
+    public partial class frmMain : Form
+    {
+		public frmMain()
+		{
+			this.InitializeComponent();
+		}
+
+		private void DragWindowOnMouseDown(object e, MouseEventArgs m)
+		{
+			if (m.X < this.Width - 10 && m.Y < this.Height - 10)
+			{
+				frmMain.ReleaseCapture();
+				frmMain.SendMessage(base.Handle, 274, 61458, 0);
+			}
+		}
+
+		private void HandleFormMouseMove(object e, MouseEventArgs m)
+		{
+			if (m.Button == MouseButtons.Left)
+			{
+				Point mousePosition;
+				if (this.Cursor == Cursors.SizeNWSE)
+				{
+					mousePosition = Control.MousePosition;
+					this.Width = mousePosition.X - this.Left;
+					mousePosition = Control.MousePosition;
+					this.Height = mousePosition.Y - this.Top;
+				}
+				else if (this.Cursor == Cursors.SizeWE)
+				{
+					mousePosition = Control.MousePosition;
+					this.Width = mousePosition.X - this.Left;
+				}
+				else if (this.Cursor == Cursors.SizeNS)
+				{
+					mousePosition = Control.MousePosition;
+					this.Height = mousePosition.Y - this.Top;
+				}
+			}
+			Point point = m.Location;
+			if (point.X >= this.Width - 5)
+			{
+				if (point.Y > this.Height - 5)
+				{
+					this.Cursor = Cursors.SizeNWSE;
+				}
+				else
+				{
+					this.Cursor = Cursors.SizeWE;
+				}
+			}
+			else if (point.Y >= this.Height - 5)
+			{
+				this.Cursor = Cursors.SizeNS;
+			}
+			else
+			{
+				this.Cursor = Cursors.Default;
+			}
+		}
+
+		private void OnLoadRefresh(object e, EventArgs m)
+		{
+			this.Cursor = Cursors.Default;
+		}
+
+		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
+		{
+			int msg2 = msg.Msg;
+			if (msg2 == 256 || msg2 == 260)
+			{
+				Keys keys = keyData;
+				if (keys == (Keys.C | Keys.Control))
+				{
+					if (this.messageTree.SelectedNode == null)
+					{
+						MessageBox.Show("请选择要复制的消息！", "客服聊天助手", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					}
+					else if (this.messageTree.SelectedNode.Tag != null)
+					{
+						this.OpenSelectedMessage((string)this.messageTree.SelectedNode.Tag);
+					}
+				}
+				else if (keys == (Keys.E | Keys.Control))
+				{
+					if (this.messageTree.SelectedNode == null)
+					{
+						MessageBox.Show("请选择要复制的消息！", "客服聊天助手", MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+					}
+					else if (this.messageTree.SelectedNode.Tag != null)
+					{
+						this.OnAddMessageClick(null, null);
+					}
+				}
+			}
+			return base.ProcessCmdKey(ref msg, keyData);
+		}
+
+		private void InitializeUi(object e, EventArgs m)
+		{
+			this.statusLabel.Text = "客服聊天助手1.0 免费版";
+			if (Properties.Settings.Default.Configured)
+			{
+				this.Location = Properties.Settings.Default.WindowLocation;
+				this.Size = Properties.Settings.Default.WindowSize;
+				HotKeySetting hotKey = HotKeySetting.Load("MyHotKey");
+				if (!HotKeySetting.Register(this.Handle, hotKey))
+				{
+					FileLog.Trace("注册热键失败！#" + Marshal.GetLastWin32Error().ToString());
+				}
+			}
+			else
+			{
+				HotKeySetting defaultHotKey = HotKeySetting.Parse("Ctrl+Oemtilde");
+				HotKeySetting.Save(defaultHotKey, "MyHotKey");
+				if (!HotKeySetting.Register(this.Handle, defaultHotKey))
+				{
+					FileLog.Trace("注册热键失败！#" + Marshal.GetLastWin32Error().ToString());
+				}
+			}
+			this.FormBorderStyle = FormBorderStyle.None;
+			this.MouseMove += this.HandleFormMouseMove;
+			this.MouseLeave += this.OnLoadRefresh;
+			this.KeyPress += this.OnEscapeKeyPress;
+			this.KeyDown += this.OnFormKeyDown;
+			this.messageTree.KeyPress += this.OnMessageTreeKeyPress;
+			this.messageTree.KeyDown += this.OnMessageTreeKeyDown;
+			frmMain.gfrmMain = this;
+			this.Icon = Properties.Resources.AppIcon;
+			this.avatarPicture.Left = 9;
+			this.avatarPicture.Top = 7;
+			this.avatarPicture.Size = new Size(20, 20);
+			this.avatarPicture.Image = Properties.Resources.AppIcon.ToBitmap();
+			this.hotKeyIcon.Top = 5;
+			this.closeButtonPicture.Top = 7;
+			this.closeButtonPicture.Size = new Size(18, 20);
+			this.hotKeyIcon.Size = new Size(24, 24);
+			this.hotKeyIcon.Image = Properties.Resources.HotKey;
+			this.hotKeyIcon.Padding = new Padding(10);
+			this.hotKeyIcon.MouseEnter += this.OnHotKeyIconMouseEnter;
+			this.closeButtonPicture.MouseEnter += this.OnCloseButtonMouseEnter;
+			this.hotKeyIcon.MouseClick += this.OnHotKeyIconMouseClick;
+			this.hotKeyIcon.MouseLeave += this.OnHotKeyIconMouseLeave;
+			this.closeButtonPicture.MouseClick += this.OnCloseButtonMouseClick;
+			this.closeButtonPicture.MouseLeave += this.OnCloseButtonMouseLeave;
+			this.closeButtonPicture.Image = (Properties.Settings.Default.TopMost ? Properties.Resources.TopMostOn : Properties.Resources.TopMostOff);
+			this.TopMost = Properties.Settings.Default.TopMost;
+			this.MouseDown += this.DragWindowOnMouseDown;
+			this.contentPanel.MouseDown += this.DragWindowOnMouseDown;
+			this.statusLabel.MouseDown += this.DragWindowOnMouseDown;
+			this.messageTree.ShowLines = false;
+			this.messageTree.ItemHeight = 32;
+			this.messageTree.DrawMode = TreeViewDrawMode.OwnerDrawText;
+			this.messageTree.DrawNode += this.OnDrawTreeNode;
+			this.HideToolTips(this.messageTree);
+			this.messageTree.MouseDoubleClick += this.OnMessageTreeMouseDoubleClick;
+			this.contentPanel.AutoScroll = true;
+			this.contentPanel.WrapContents = true;
+			this.contentPanel.AutoSize = true;
+			this.BuildCategoryButtons();
+		}
+
+		protected override void WndProc(ref Message m)
+		{
+			if (m.Msg == NativeHelper.ShowMessageId || m.Msg == 786)
+			{
+				if (this.Visible && this.WindowState != FormWindowState.Minimized)
+				{
+					this.Hide();
+				}
+				else
+				{
+					if (!this.Visible)
+					{
+						this.Show();
+					}
+					IntPtr handle = Process.GetCurrentProcess().MainWindowHandle;
+					if (NativeHelper.IsIconic(handle))
+					{
+						NativeHelper.ShowWindowAsync(handle, NativeHelper.StateCode);
+					}
+					NativeHelper.SetForegroundWindow(handle);
+				}
+			}
+			base.WndProc(ref m);
+		}
+
+		public void HideToolTips(TreeView tv)
+		{
+			int num = frmMain.GetWindowLong(tv.Handle, -16);
+			num |= 128;
+			frmMain.SetWindowLong(tv.Handle, -16, num);
+		}
+    }
+}
