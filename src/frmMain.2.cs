@@ -10,6 +10,24 @@ namespace ChatAsst
 {
     public partial class frmMain : Form
     {
+		[DllImport("user32.dll")]
+		private static extern bool ReleaseCapture();
+
+		[DllImport("user32.dll")]
+		private static extern bool SendMessage(IntPtr hWnd, int msg, int wParam, int lParam);
+
+		[DllImport("user32.dll")]
+		private static extern int GetWindowLong(IntPtr hWnd, int nIndex);
+
+		[DllImport("user32.dll")]
+		private static extern int SetWindowLong(IntPtr hWnd, int nIndex, int dwNewLong);
+
+		[DllImport("dwmapi.dll")]
+		private static extern int DwmSetWindowAttribute(IntPtr hwnd, int attr, ref int attrValue, int attrSize);
+
+		[DllImport("dwmapi.dll")]
+		private static extern int DwmExtendFrameIntoClientArea(IntPtr hWnd, ref MARGINS pMarInset);
+
 		public frmMain()
 		{
 			this.InitializeComponent();
@@ -88,7 +106,7 @@ namespace ChatAsst
 					}
 					else if (this.messageTree.SelectedNode.Tag != null)
 					{
-						this.OpenSelectedMessage((string)this.messageTree.SelectedNode.Tag);
+						this.OpenSelectedMessage(this.messageTree.SelectedNode.Text);
 					}
 				}
 				else if (keys == (Keys.E | Keys.Control))
@@ -109,21 +127,22 @@ namespace ChatAsst
 		private void InitializeUi(object e, EventArgs m)
 		{
 			this.statusLabel.Text = "客服聊天助手1.0 免费版";
-			if (Properties.Settings.Default.Configured)
+			if (Properties.Settings.Default.IsSaved)
 			{
+				this.StartPosition = FormStartPosition.Manual;
 				this.Location = Properties.Settings.Default.WindowLocation;
 				this.Size = Properties.Settings.Default.WindowSize;
-				HotKeySetting hotKey = HotKeySetting.Load("MyHotKey");
-				if (!HotKeySetting.Register(this.Handle, hotKey))
+				HotKeySetting hotKey = HotKey.LoadHotKey("MyHotKey");
+				if (!HotKey.RegisterHotkey(this.Handle, hotKey))
 				{
 					FileLog.Trace("注册热键失败！#" + Marshal.GetLastWin32Error().ToString());
 				}
 			}
 			else
 			{
-				HotKeySetting defaultHotKey = HotKeySetting.Parse("Ctrl+Oemtilde");
-				HotKeySetting.Save(defaultHotKey, "MyHotKey");
-				if (!HotKeySetting.Register(this.Handle, defaultHotKey))
+				HotKeySetting defaultHotKey = HotKeySetting.FromString("Ctrl+Oemtilde");
+				HotKey.SaveHotKey(defaultHotKey, "MyHotKey");
+				if (!HotKey.RegisterHotkey(this.Handle, defaultHotKey))
 				{
 					FileLog.Trace("注册热键失败！#" + Marshal.GetLastWin32Error().ToString());
 				}
@@ -132,29 +151,29 @@ namespace ChatAsst
 			this.MouseMove += this.HandleFormMouseMove;
 			this.MouseLeave += this.OnLoadRefresh;
 			this.KeyPress += this.OnEscapeKeyPress;
-			this.KeyDown += this.OnFormKeyDown;
-			this.messageTree.KeyPress += this.OnMessageTreeKeyPress;
-			this.messageTree.KeyDown += this.OnMessageTreeKeyDown;
+			this.KeyDown += this.HandleEscapeKeyDown;
+			this.messageTree.KeyPress += this.HandleEscapeKeyPress;
+			this.messageTree.KeyDown += this.HandleEscapeKeyUp;
 			frmMain.gfrmMain = this;
-			this.Icon = Properties.Resources.AppIcon;
+			this.Icon = Properties.Resources.logo;
 			this.avatarPicture.Left = 9;
 			this.avatarPicture.Top = 7;
 			this.avatarPicture.Size = new Size(20, 20);
-			this.avatarPicture.Image = Properties.Resources.AppIcon.ToBitmap();
+			this.avatarPicture.Image = Properties.Resources.logo.ToBitmap();
 			this.hotKeyIcon.Top = 5;
 			this.closeButtonPicture.Top = 7;
 			this.closeButtonPicture.Size = new Size(18, 20);
 			this.hotKeyIcon.Size = new Size(24, 24);
-			this.hotKeyIcon.Image = Properties.Resources.HotKey;
+			this.hotKeyIcon.Image = Properties.Resources.min;
 			this.hotKeyIcon.Padding = new Padding(10);
-			this.hotKeyIcon.MouseEnter += this.OnHotKeyIconMouseEnter;
-			this.closeButtonPicture.MouseEnter += this.OnCloseButtonMouseEnter;
-			this.hotKeyIcon.MouseClick += this.OnHotKeyIconMouseClick;
-			this.hotKeyIcon.MouseLeave += this.OnHotKeyIconMouseLeave;
-			this.closeButtonPicture.MouseClick += this.OnCloseButtonMouseClick;
-			this.closeButtonPicture.MouseLeave += this.OnCloseButtonMouseLeave;
-			this.closeButtonPicture.Image = (Properties.Settings.Default.TopMost ? Properties.Resources.TopMostOn : Properties.Resources.TopMostOff);
-			this.TopMost = Properties.Settings.Default.TopMost;
+			this.hotKeyIcon.MouseEnter += this.HandleTrayButtonHover;
+			this.closeButtonPicture.MouseEnter += this.HandlePinButtonClick;
+			this.hotKeyIcon.MouseClick += this.HandleHideToTray;
+			this.hotKeyIcon.MouseLeave += this.HandleTrayButtonLeave;
+			this.closeButtonPicture.MouseClick += this.HandleFormLoad;
+			this.closeButtonPicture.MouseLeave += this.HandlePinButtonLeave;
+			this.closeButtonPicture.Image = (Properties.Settings.Default.IsTopmost ? Properties.Resources.Topmost : Properties.Resources.NotTopmost);
+			this.TopMost = Properties.Settings.Default.IsTopmost;
 			this.MouseDown += this.DragWindowOnMouseDown;
 			this.contentPanel.MouseDown += this.DragWindowOnMouseDown;
 			this.statusLabel.MouseDown += this.DragWindowOnMouseDown;
@@ -163,7 +182,8 @@ namespace ChatAsst
 			this.messageTree.DrawMode = TreeViewDrawMode.OwnerDrawText;
 			this.messageTree.DrawNode += this.OnDrawTreeNode;
 			this.HideToolTips(this.messageTree);
-			this.messageTree.MouseDoubleClick += this.OnMessageTreeMouseDoubleClick;
+			this.messageTree.MouseDoubleClick += this.OnMessageTreeMouseUp;
+			this.messageTree.MouseWheel += this.HandleScrollPanelMouseWheel;
 			this.contentPanel.AutoScroll = true;
 			this.contentPanel.WrapContents = true;
 			this.contentPanel.AutoSize = true;

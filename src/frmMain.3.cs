@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Windows.Forms;
-using Leads;
 
 namespace ChatAsst {
 	public partial class frmMain:Form {
@@ -25,7 +24,7 @@ namespace ChatAsst {
 			messageTree.Height = 0;
 
 			string sql = string.Format("SELECT mid,category,content FROM ax_message WHERE class = '{0}' LIMIT 20",t.Replace("'","''"));
-			var ds = SQLiteHelper.GetDataSet(sql);
+			var ds = SystemHelpers.NativeHelper.ExecuteDataSetQuery(sql);
 			if(ds.Tables.Count > 0) {
 				var view = ds.Tables[0].DefaultView;
 				var dt = view.ToTable(true,"category");
@@ -49,7 +48,7 @@ namespace ChatAsst {
 			}
 
 			messageTree.ExpandAll();
-			Properties.Settings.Default.LastClass = t;
+			Properties.Settings.Default.CurrentCategory = t;
 			trayIcon.Text = string.Format("{0}\r\n客服聊天助手",t);
 		}
 
@@ -68,7 +67,7 @@ namespace ChatAsst {
 			messageTree.Nodes.Clear();
 			Button selected = null;
 
-			var ds = SQLiteHelper.GetDataSet("SELECT distinct class FROM ax_message LIMIT 20");//查询所有标签分类
+			var ds = SystemHelpers.NativeHelper.ExecuteDataSetQuery("SELECT distinct class FROM ax_message LIMIT 20");//查询所有标签分类
 			if(ds.Tables.Count > 0) {
 				foreach(DataRow r in ds.Tables[0].Rows) {
 					Button btn = new Button();
@@ -84,7 +83,7 @@ namespace ChatAsst {
 					btn.Margin = new Padding(5);//距离外部间距
 					contentPanel.Controls.Add(btn);
 
-					string last = Properties.Settings.Default.LastClass;
+					string last = Properties.Settings.Default.CurrentCategory;
 					if(string.IsNullOrEmpty(last)) {
 						continue;
 					}

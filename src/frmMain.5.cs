@@ -81,7 +81,7 @@ namespace ChatAsst {
         /// steps, so any hover effect added here needs a matching undo there.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleTrayButtonHover(object e, MouseEventArgs m) {
+        private void HandleTrayButtonHover(object e, EventArgs m) {
             SetControlBackColor(this.hotKeyIcon, ParseHtmlColor("#E5E5E5"));
             SetControlCursor(this.hotKeyIcon, GetHandCursor());
             SetToolTip2(this.balloonHints, this.hotKeyIcon, "最小化到托盘 (ESC)");
@@ -100,7 +100,7 @@ namespace ChatAsst {
         /// other when it is false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandlePinButtonClick(object e, MouseEventArgs m) {
+        private void HandlePinButtonClick(object e, EventArgs m) {
             SetControlBackColor(this.closeButtonPicture, ParseHtmlColor("#E5E5E5"));
             SetControlCursor(this.closeButtonPicture, GetHandCursor());
             SetToolTip2(this.balloonHints, this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? "取消置顶" : "窗口置顶");
@@ -458,5 +458,35 @@ namespace ChatAsst {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static bool AreCursorsEqual(object e, object m) => (Cursor)e == (Cursor)m;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Properties.Settings GetAppSettings() => Properties.Settings.Default;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static bool IsTopmostSetting(object e) => ((Properties.Settings)e).IsTopmost;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetPictureBoxImage(object e, object m) => ((PictureBox)e).Image = (Image)m;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetTopmostImage() => Properties.Resources.Topmost;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static object GetNotTopmostImage() => Properties.Resources.NotTopmost;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetFormTopMost(object e, bool m) => ((Form)e).TopMost = m;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void HideControl(object e) => ((Control)e).Hide();
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Color ParseHtmlColor(object e) => ColorTranslator.FromHtml((string)e);
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static void SetControlCursor(object e, object m) => ((Control)e).Cursor = (Cursor)m;
+
+        [MethodImpl(MethodImplOptions.NoInlining)]
+        internal static Cursor GetArrowCursor() => Cursors.Arrow;
     }
 }

@@ -6,6 +6,35 @@ namespace ChatAsst
 {
 	public partial class frmMain : Form
 	{
+		public static frmMain gfrmMain;
+
+		private System.ComponentModel.IContainer components;
+		private System.Windows.Forms.NotifyIcon trayIcon;
+		private System.Windows.Forms.ContextMenuStrip trayContextMenu;
+		private System.Windows.Forms.ToolStripMenuItem treeDeleteItem;
+		private System.Windows.Forms.ToolStripSeparator traySeparator;
+		private System.Windows.Forms.ToolStripMenuItem trayShowItem;
+		private System.Windows.Forms.FlowLayoutPanel contentPanel;
+		private System.Windows.Forms.ContextMenuStrip categoryContextMenu;
+		private System.Windows.Forms.ToolStripMenuItem treeExpandItem;
+		private System.Windows.Forms.ContextMenuStrip contactContextMenu;
+		private System.Windows.Forms.ToolStripMenuItem contactMenuItem;
+		private System.Windows.Forms.ToolStripSeparator contactMenuSeparator;
+		private System.Windows.Forms.ToolStripMenuItem contactRenameItem;
+		private System.Windows.Forms.ToolStripMenuItem contactDeleteItem;
+		private System.Windows.Forms.ToolStripSeparator contactMenuDivider;
+		private System.Windows.Forms.ToolStripMenuItem contactBlockItem;
+		private System.Windows.Forms.ToolStripMenuItem menuItemMessage;
+		private System.Windows.Forms.ToolStripMenuItem menuItemCategory;
+		private System.Windows.Forms.ToolStripMenuItem menuItemRoot;
+		private System.Windows.Forms.Panel contentPanel2;
+		private System.Windows.Forms.TreeView messageTree;
+		private System.Windows.Forms.PictureBox avatarPicture;
+		private System.Windows.Forms.Label statusLabel;
+		private System.Windows.Forms.PictureBox hotKeyIcon;
+		private System.Windows.Forms.PictureBox closeButtonPicture;
+		private System.Windows.Forms.ToolTip balloonHints;
+
 		private void InitializeComponent()
 		{
 			this.components = new System.ComponentModel.Container();

@@ -240,9 +240,9 @@ namespace ChatAsst
                 cbClass.ValueMember = "class";
             }
 
-            if (!string.IsNullOrEmpty(Properties.Settings.Default.ClassValue))
+            if (!string.IsNullOrEmpty(Properties.Settings.Default.CurrentCategory))
             {
-                cbClass.Text = Properties.Settings.Default.ClassValue;
+                cbClass.Text = Properties.Settings.Default.CurrentCategory;
             }
             showCategory();
 

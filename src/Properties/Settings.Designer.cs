@@ -1,0 +1,81 @@
+namespace ChatAsst.Properties
+{
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("Microsoft.VisualStudio.Editors.SettingsDesigner.SettingsSingleFileGenerator", "16.10.0.0")]
+    internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase
+    {
+        private static Settings defaultInstance = ((Settings)(global::System.Configuration.ApplicationSettingsBase.Synchronized(new Settings())));
+
+        public static Settings Default
+        {
+            get
+            {
+                return defaultInstance;
+            }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string MyHotKey
+        {
+            get { return ((string)(this["MyHotKey"])); }
+            set { this["MyHotKey"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int CopiedEvent
+        {
+            get { return ((int)(this["CopiedEvent"])); }
+            set { this["CopiedEvent"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0")]
+        public int WindowState
+        {
+            get { return ((int)(this["WindowState"])); }
+            set { this["WindowState"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0, 0")]
+        public global::System.Drawing.Point WindowLocation
+        {
+            get { return ((global::System.Drawing.Point)(this["WindowLocation"])); }
+            set { this["WindowLocation"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0, 0")]
+        public global::System.Drawing.Size WindowSize
+        {
+            get { return ((global::System.Drawing.Size)(this["WindowSize"])); }
+            set { this["WindowSize"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool IsTopmost
+        {
+            get { return ((bool)(this["IsTopmost"])); }
+            set { this["IsTopmost"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("False")]
+        public bool IsSaved
+        {
+            get { return ((bool)(this["IsSaved"])); }
+            set { this["IsSaved"] = value; }
+        }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("")]
+        public string CurrentCategory
+        {
+            get { return ((string)(this["CurrentCategory"])); }
+            set { this["CurrentCategory"] = value; }
+        }
+    }
+}
