@@ -20,6 +20,8 @@ namespace ChatAsst.Tests
     /// </summary>
     public abstract class UiTest : IDisposable
     {
+        private static readonly List<Timer> Waiting = new List<Timer>();
+
         protected UiTest()
         {
             NativeHelper.ExecuteUpdateCount("DELETE FROM ax_message");
@@ -28,6 +30,8 @@ namespace ChatAsst.Tests
 
         public void Dispose()
         {
+            Waiting.ForEach(t => t.Dispose());
+            Waiting.Clear();
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
             {
                 (form is frmMain ? Field<NotifyIcon>(form, "trayIcon") : null)?.Dispose();
@@ -124,6 +128,7 @@ namespace ChatAsst.Tests
         protected static void OnDialog(bool messageBox, Action<Form> act)
         {
             Timer timer = new Timer { Interval = 50 };
+            Waiting.Add(timer);
             timer.Tick += delegate
             {
                 Form dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => f.Modal && f.Visible && (f.GetType().Name == "MessageBoxForm") == messageBox);
