@@ -1,12 +1,36 @@
 /* Stand-in for the Windows API's user32.dll, for running ChatAsst on a system that has none
  * (Mono on Linux). Built as libuser32.so beside ChatAsst.exe. It holds only the calls that the
- * program makes; there is no window manager behind it: each call answers success, and
- * SetWindowLong keeps the value that GetWindowLong reads back. */
+ * program makes; there is no window manager behind it: each call answers success, SetWindowLong
+ * keeps the value that GetWindowLong reads back, and SystemParametersInfo keeps the non-client
+ * metrics, refusing a NONCLIENTMETRICSW of another size as Windows does. */
 #include <stdint.h>
 
 typedef struct { void *hwnd; int index; int value; } window_long;
 static window_long longs[256];
 static int long_count;
+
+typedef struct {
+    int32_t height, width, escapement, orientation, weight;
+    uint8_t italic, underline, strike_out, char_set, out_precision, clip_precision, quality, pitch_and_family;
+    uint16_t face_name[32];
+} log_font;
+
+typedef struct {
+    uint32_t size;
+    int32_t border_width, scroll_width, scroll_height, caption_width, caption_height;
+    log_font caption_font;
+    int32_t small_caption_width, small_caption_height;
+    log_font small_caption_font;
+    int32_t menu_width, menu_height;
+    log_font menu_font, status_font, message_font;
+    int32_t padded_border_width;
+} non_client_metrics;
+
+#define SPI_GETNONCLIENTMETRICS 0x29
+#define SPI_SETNONCLIENTMETRICS 0x2A
+#define SYSTEM_FONT { -12, 0, 0, 0, 400 }
+static non_client_metrics metrics = { sizeof(non_client_metrics), 1, 17, 17, 22, 22, SYSTEM_FONT, 22, 22,
+    SYSTEM_FONT, 19, 19, SYSTEM_FONT, SYSTEM_FONT, SYSTEM_FONT, 0 };
 
 static window_long *find_long(void *hwnd, int index, int add)
 {
@@ -21,7 +45,6 @@ static window_long *find_long(void *hwnd, int index, int add)
 
 int RegisterHotKey(void *hwnd, int id, int modifiers, int vk) { return 1; }
 int UnregisterHotKey(void *hwnd, int id) { return 1; }
-int SystemParametersInfo(unsigned action, unsigned param, void *pv, unsigned winIni) { return 1; }
 int ReleaseCapture(void) { return 1; }
 int SendMessage(void *hwnd, int msg, int wParam, int lParam) { return 1; }
 int PostMessage(void *hwnd, int msg, void *wParam, void *lParam) { return 1; }
@@ -51,4 +74,18 @@ int SetWindowLong(void *hwnd, int index, int value)
     if (entry)
         entry->value = value;
     return previous;
+}
+
+int SystemParametersInfo(unsigned action, unsigned param, void *pv, unsigned winIni)
+{
+    non_client_metrics *given = pv;
+    if (action != SPI_GETNONCLIENTMETRICS && action != SPI_SETNONCLIENTMETRICS)
+        return 1;
+    if (param != sizeof metrics || given->size != sizeof metrics)
+        return 0;
+    if (action == SPI_GETNONCLIENTMETRICS)
+        *given = metrics;
+    else
+        metrics = *given;
+    return 1;
 }

@@ -2,6 +2,7 @@ using System;
 using System.ComponentModel;
 using System.Drawing;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Threading;
 using System.Windows.Forms;
 using ChatAsst.Properties;
@@ -347,7 +348,28 @@ namespace ChatAsst.Tests
         [Fact]
         public void TheScrollBarWidthReachesTheSystem()
         {
+            byte[] before = NonClientMetrics();
+
             Assert.True(ScrollBarHelper.SetSystemScrollBarWidth(20));
+
+            // iScrollWidth and iScrollHeight take the width; the fonts and the other metrics stay.
+            byte[] after = NonClientMetrics();
+            Assert.Equal(20, BitConverter.ToInt32(after, 8));
+            Assert.Equal(20, BitConverter.ToInt32(after, 12));
+            Array.Copy(before, 8, after, 8, 8);
+            Assert.Equal(before, after);
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool SystemParametersInfo(uint action, uint param, byte[] metrics, uint winIni);
+
+        /// <summary>The system's NONCLIENTMETRICSW, as SPI_GETNONCLIENTMETRICS reads it.</summary>
+        private static byte[] NonClientMetrics()
+        {
+            byte[] metrics = new byte[504];
+            BitConverter.GetBytes(metrics.Length).CopyTo(metrics, 0);
+            Assert.True(SystemParametersInfo(0x29, (uint)metrics.Length, metrics, 0));
+            return metrics;
         }
 
         [Fact]
