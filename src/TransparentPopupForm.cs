@@ -58,24 +58,14 @@ namespace ChatAsst
             this.TransparencyKey = Color.Black;
             this.ClientSize = new Size(210, 50);
             AdjustPosition();
-            owner.LocationChanged += delegate (object sender, EventArgs e)
-            {
-                AdjustPosition();
-            };
-            owner.SizeChanged += delegate (object sender, EventArgs e)
-            {
-                AdjustPosition();
-            };
+            owner.LocationChanged += OwnerMovedOrResized;
+            owner.SizeChanged += OwnerMovedOrResized;
 
             popupTimer = new Timer();
             popupTimer.Interval = 600;
             popupTimer.Tick += delegate
             {
                 Close();
-                if (ownerForm != null)
-                {
-                    ownerForm.TopMost = Settings.Default.IsTopmost;
-                }
             };
             popupTimer.Start();
 
@@ -84,10 +74,17 @@ namespace ChatAsst
             {
                 Close();
             };
-            ownerForm.VisibleChanged += delegate (object sender, EventArgs e)
-            {
-                Close();
-            };
+            ownerForm.VisibleChanged += OwnerVisibleChanged;
+        }
+
+        private void OwnerMovedOrResized(object sender, EventArgs e)
+        {
+            AdjustPosition();
+        }
+
+        private void OwnerVisibleChanged(object sender, EventArgs e)
+        {
+            Close();
         }
 
         private void AdjustPosition()
@@ -158,6 +155,14 @@ namespace ChatAsst
             {
                 popupTimer.Stop();
                 popupTimer.Dispose();
+            }
+            // 无论因计时、点击还是主窗口显隐而关闭，都解除对主窗口的订阅并恢复其置顶状态
+            if (ownerForm != null)
+            {
+                ownerForm.LocationChanged -= OwnerMovedOrResized;
+                ownerForm.SizeChanged -= OwnerMovedOrResized;
+                ownerForm.VisibleChanged -= OwnerVisibleChanged;
+                ownerForm.TopMost = Settings.Default.IsTopmost;
             }
         }
 
