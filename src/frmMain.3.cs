@@ -63,7 +63,14 @@ namespace ChatAsst {
 		/* 快捷按钮开始 */
 		private void BuildCategoryButtons() {
 			AddButtonHandler handler = new AddButtonHandler { Owner = this };
+			Control[] removed = new Control[contentPanel.Controls.Count];
+			contentPanel.Controls.CopyTo(removed, 0);
 			contentPanel.Controls.Clear();
+			foreach(Control c in removed) {
+				Font font = c.Font;//按钮字体为每个按钮单独创建
+				c.Dispose();
+				font.Dispose();
+			}
 			messageTree.Nodes.Clear();
 			Button selected = null;
 
@@ -156,16 +163,22 @@ namespace ChatAsst {
 					cut = count * 4;
 				}
 				if(selected) {
+					font.Dispose();
 					font = new Font("微软雅黑", 10, FontStyle.Bold);
 				}
 				e.Graphics.DrawString(s.Substring(0, Math.Max(cut - 4, 0)) + "...", font, selected ? Brushes.White : Brushes.Black, p, format);
+				font.Dispose();
+				format.Dispose();
 				return;
 			}
 
 			if(selected) {
+				font.Dispose();
 				font = new Font("微软雅黑", 10, FontStyle.Bold);
 			}
 			e.Graphics.DrawString(s, font, selected ? Brushes.White : Brushes.Black, p, format);
+			font.Dispose();
+			format.Dispose();
 		}
 	}
 }
