@@ -114,6 +114,7 @@ namespace ChatAsst
 			base.Controls.Add(tbHotKey);
 			base.Controls.Add(label1);
 			FormBorderStyle = FormBorderStyle.FixedSingle;
+			base.KeyPreview = true;
 			base.MaximizeBox = false;
 			MinimizeBox = false;
 			base.Name = "frmSetting";
