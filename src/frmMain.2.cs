@@ -204,7 +204,11 @@ namespace ChatAsst
 					{
 						this.Show();
 					}
-					IntPtr handle = Process.GetCurrentProcess().MainWindowHandle;
+					IntPtr handle;
+					using (Process process = Process.GetCurrentProcess())
+					{
+						handle = process.MainWindowHandle;
+					}
 					if (NativeHelper.IsIconic(handle))
 					{
 						NativeHelper.ShowWindowAsync(handle, NativeHelper.StateCode);
