@@ -121,7 +121,7 @@ namespace ChatAsst {
 			handler.btnAdd.TextAlign = ContentAlignment.TopCenter;
 			handler.btnAdd.Padding = new Padding(0);
 			handler.btnAdd.Margin = new Padding(5);//距离外部间距
-			handler.btnAdd.MouseDown += new MouseEventHandler(handler.OnAddButtonClick);
+			handler.btnAdd.MouseDown += new MouseEventHandler(handler.OnAddButtonMouseDown);
 			contentPanel.Controls.Add(handler.btnAdd);
 
 			OnPanelLayout(null, null);

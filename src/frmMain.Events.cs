@@ -15,7 +15,7 @@ namespace ChatAsst
         /// <summary>
         /// 退出程序前保存窗口状态
         /// </summary>
-        private void OnMainResize(object e, EventArgs m)
+        private void OnExitClick(object e, EventArgs m)
         {
             this.trayIcon.Visible = false;
             this.trayIcon.Dispose();
@@ -87,9 +87,9 @@ namespace ChatAsst
         #region 状态栏和菜单事件
 
         /// <summary>
-        /// 托盘菜单打开选中消息
+        /// 右键菜单复制选中消息
         /// </summary>
-        private void OnTrayOpenClick(object e, EventArgs m)
+        private void OnCopyMessageClick(object e, EventArgs m)
         {
             OnMessageTreeMouseUp(null, null);
         }
@@ -148,7 +148,7 @@ namespace ChatAsst
         /// <summary>
         /// 复制消息后弹出提示
         /// </summary>
-        private void OnFormLoadMenus(object e, EventArgs m)
+        private void OnCopiedNoneClick(object e, EventArgs m)
         {
             this.menuItemMessage.Checked = true;
             this.menuItemCategory.Checked = false;
@@ -159,7 +159,7 @@ namespace ChatAsst
         /// <summary>
         /// 复制消息后最小化窗口
         /// </summary>
-        private void OnTreeSelectionMenus(object e, EventArgs m)
+        private void OnCopiedMinimizeClick(object e, EventArgs m)
         {
             this.menuItemMessage.Checked = false;
             this.menuItemCategory.Checked = true;
@@ -170,7 +170,7 @@ namespace ChatAsst
         /// <summary>
         /// 复制消息后隐藏窗口
         /// </summary>
-        private void OnTreeAfterSelect(object e, EventArgs m)
+        private void OnCopiedHideClick(object e, EventArgs m)
         {
             this.menuItemMessage.Checked = false;
             this.menuItemCategory.Checked = false;
@@ -183,7 +183,7 @@ namespace ChatAsst
         #region 场景操作
         
         /// <summary>检查当前类别按钮是否存在</summary>
-		private bool CategoryContainsMessages(String e)
+		private bool CategoryButtonExists(String e)
 		{
 			
 			bool m = false;
@@ -204,7 +204,7 @@ namespace ChatAsst
 		/// <summary>
 		/// 编辑选中消息
 		/// </summary>
-		private void OnAddMessageClick(object e, EventArgs m)
+		private void OnEditMessageClick(object e, EventArgs m)
 		{
 			TreeNode t = this.messageTree.SelectedNode;
 
@@ -298,9 +298,9 @@ namespace ChatAsst
         /// <summary>
         /// 类别菜单打开前检查选中类别
         /// </summary>
-        private void OnCategoryEditClosing(object e, CancelEventArgs m)
+        private void OnCategoryMenuOpening(object e, CancelEventArgs m)
         {
-			if (!CategoryContainsMessages(Properties.Settings.Default.CurrentCategory))
+			if (!CategoryButtonExists(Properties.Settings.Default.CurrentCategory))
             {
                 Properties.Settings.Default.CurrentCategory = "";
             }
@@ -323,7 +323,7 @@ namespace ChatAsst
 		}
 
         /// <summary>复制消息并按设置处理窗口</summary>
-        private void OpenSelectedMessage(String e)
+        private void CopySelectedMessage(String e)
         {
             CopyToClipboard(e);
 
@@ -367,11 +367,11 @@ namespace ChatAsst
 			if ((ModifierKeys & Keys.Control)
 			    == Keys.Control)
 			{
-				OnAddMessageClick(null, null);
+				OnEditMessageClick(null, null);
 			}
 			else
 			{
-				this.OpenSelectedMessage(t.Text);
+				this.CopySelectedMessage(t.Text);
 			}
 
 			this.messageTree.BringToFront();

@@ -28,7 +28,7 @@ namespace ChatAsst
             public Button btnAdd;
             public frmMain Owner;
 
-            public void OnAddButtonClick(object sender, MouseEventArgs e)
+            public void OnAddButtonMouseDown(object sender, MouseEventArgs e)
             {
                 Owner.hotKeyIcon.Cursor = Cursors.Hand;
                 Owner.balloonHints.SetToolTip(btnAdd, "添加新的消息文本");
@@ -177,12 +177,12 @@ namespace ChatAsst
             return node.Tag;
         }
 
-        internal static int GetHelperValueA(object value)
+        internal static int SafeToInt32(object value)
         {
             return SystemHelpers.NativeHelper.SafeToInt32(value);
         }
 
-        internal static int GetHelperValueB(object value)
+        internal static int ExecuteUpdateCount(object value)
         {
             return SystemHelpers.NativeHelper.ExecuteUpdateCount(value);
         }
@@ -247,7 +247,7 @@ namespace ChatAsst
             return Cursors.Hand;
         }
 
-        internal static void SetToolTip2(ToolTip toolTip, Control control, string text)
+        internal static void SetToolTip(ToolTip toolTip, Control control, string text)
         {
             toolTip.SetToolTip(control, text);
         }

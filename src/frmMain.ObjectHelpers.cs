@@ -42,12 +42,12 @@ namespace ChatAsst {
         }
 
         /// <summary>
-        /// Key-up version of the same test. Each of these three handlers calls HideControl on its
+        /// The tree's key-down version of the same test. Each of these three handlers calls HideControl on its
         /// own, so if more than one is subscribed, a single Escape press reaches HideControl more
         /// than once.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleEscapeKeyUp(object e, KeyEventArgs m) {
+        private void HandleTreeEscapeKeyDown(object e, KeyEventArgs m) {
             if (GetKeyCode(m) == Keys.Escape) {
                 HideControl(this);
             }
@@ -69,7 +69,7 @@ namespace ChatAsst {
         /// to false. Reading before writing would show the old state instead.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandleFormLoad(object e, EventArgs m) {
+        private void HandlePinButtonClick(object e, EventArgs m) {
             SetIsTopmost(GetAppSettings(), !IsTopmostSetting(GetAppSettings()));
             SetPictureBoxImage(this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? GetTopmostImage() : GetNotTopmostImage());
             SetFormTopMost(this, IsTopmostSetting(GetAppSettings()));
@@ -84,7 +84,7 @@ namespace ChatAsst {
         private void HandleTrayButtonHover(object e, EventArgs m) {
             SetControlBackColor(this.hotKeyIcon, ParseHtmlColor("#E5E5E5"));
             SetControlCursor(this.hotKeyIcon, GetHandCursor());
-            SetToolTip2(this.balloonHints, this.hotKeyIcon, "最小化到托盘 (ESC)");
+            SetToolTip(this.balloonHints, this.hotKeyIcon, "最小化到托盘 (ESC)");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -100,15 +100,15 @@ namespace ChatAsst {
         /// other when it is false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        private void HandlePinButtonClick(object e, EventArgs m) {
+        private void HandlePinButtonHover(object e, EventArgs m) {
             SetControlBackColor(this.closeButtonPicture, ParseHtmlColor("#E5E5E5"));
             SetControlCursor(this.closeButtonPicture, GetHandCursor());
-            SetToolTip2(this.balloonHints, this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? "取消置顶" : "窗口置顶");
+            SetToolTip(this.balloonHints, this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? "取消置顶" : "窗口置顶");
         }
 
         /// <summary>
         /// Restores the white background and the arrow cursor and hides the tooltip, undoing
-        /// HandlePinButtonClick step for step.
+        /// HandlePinButtonHover step for step.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandlePinButtonLeave(object e, EventArgs m) {
@@ -441,7 +441,7 @@ namespace ChatAsst {
         /// forces the handle to be created.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
-        internal static IntPtr GetControlHandle2(object e) => ((Control)e).Handle;
+        internal static IntPtr GetControlHandle(object e) => ((Control)e).Handle;
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         internal static MouseButtons GetMouseButton(object e) => ((MouseEventArgs)e).Button;

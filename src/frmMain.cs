@@ -87,7 +87,7 @@ namespace ChatAsst
 			}
 		}
 
-		private void OnLoadRefresh(object e, EventArgs m)
+		private void OnFormMouseLeave(object e, EventArgs m)
 		{
 			this.Cursor = Cursors.Default;
 		}
@@ -106,7 +106,7 @@ namespace ChatAsst
 					}
 					else if (this.messageTree.SelectedNode.Tag != null)
 					{
-						this.OpenSelectedMessage(this.messageTree.SelectedNode.Text);
+						this.CopySelectedMessage(this.messageTree.SelectedNode.Text);
 					}
 				}
 				else if (keys == (Keys.E | Keys.Control))
@@ -117,7 +117,7 @@ namespace ChatAsst
 					}
 					else if (this.messageTree.SelectedNode.Tag != null)
 					{
-						this.OnAddMessageClick(null, null);
+						this.OnEditMessageClick(null, null);
 					}
 				}
 			}
@@ -149,11 +149,11 @@ namespace ChatAsst
 			}
 			this.FormBorderStyle = FormBorderStyle.None;
 			this.MouseMove += this.HandleFormMouseMove;
-			this.MouseLeave += this.OnLoadRefresh;
+			this.MouseLeave += this.OnFormMouseLeave;
 			this.KeyPress += this.OnEscapeKeyPress;
 			this.KeyDown += this.HandleEscapeKeyDown;
 			this.messageTree.KeyPress += this.HandleEscapeKeyPress;
-			this.messageTree.KeyDown += this.HandleEscapeKeyUp;
+			this.messageTree.KeyDown += this.HandleTreeEscapeKeyDown;
 			frmMain.gfrmMain = this;
 			this.Icon = Properties.Resources.logo;
 			this.avatarPicture.Left = 9;
@@ -167,10 +167,10 @@ namespace ChatAsst
 			this.hotKeyIcon.Image = Properties.Resources.min;
 			this.hotKeyIcon.Padding = new Padding(10);
 			this.hotKeyIcon.MouseEnter += this.HandleTrayButtonHover;
-			this.closeButtonPicture.MouseEnter += this.HandlePinButtonClick;
+			this.closeButtonPicture.MouseEnter += this.HandlePinButtonHover;
 			this.hotKeyIcon.MouseClick += this.HandleHideToTray;
 			this.hotKeyIcon.MouseLeave += this.HandleTrayButtonLeave;
-			this.closeButtonPicture.MouseClick += this.HandleFormLoad;
+			this.closeButtonPicture.MouseClick += this.HandlePinButtonClick;
 			this.closeButtonPicture.MouseLeave += this.HandlePinButtonLeave;
 			this.closeButtonPicture.Image = (Properties.Settings.Default.IsTopmost ? Properties.Resources.Topmost : Properties.Resources.NotTopmost);
 			this.TopMost = Properties.Settings.Default.IsTopmost;
