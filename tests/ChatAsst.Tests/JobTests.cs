@@ -155,7 +155,7 @@ namespace ChatAsst.Tests
             Call(Field<ContextMenuStrip>(form, "categoryContextMenu"), "OnOpening", opening);
             var said = AnswerMessageBox(DialogResult.Yes);
 
-            Field<ToolStripMenuItem>(form, "treeExpandItem").PerformClick();
+            Field<ToolStripMenuItem>(form, "deleteCategoryItem").PerformClick();
 
             Assert.False(opening.Cancel);
             Assert.Equal("真的要删除选中类别【A】及类别下所有消息吗？", said());
@@ -176,7 +176,7 @@ namespace ChatAsst.Tests
                 ((Button)dialog.Controls["btnSave"]).PerformClick();
             });
 
-            Field<ToolStripMenuItem>(form, "treeDeleteItem").PerformClick();
+            Field<ToolStripMenuItem>(form, "traySettingsItem").PerformClick();
 
             Assert.Equal(Keys.Oemtilde, HotKeySetting.FromString(shown).Key);
             Assert.Equal("Ctrl+Shift+F2", Settings.Default.MyHotKey);
@@ -192,7 +192,7 @@ namespace ChatAsst.Tests
             Settings.Default.SettingsSaving += Stop;
             try
             {
-                Assert.Throws<OperationCanceledException>(() => Field<ToolStripMenuItem>(form, "trayShowItem").PerformClick());
+                Assert.Throws<OperationCanceledException>(() => Field<ToolStripMenuItem>(form, "trayExitItem").PerformClick());
             }
             finally
             {
