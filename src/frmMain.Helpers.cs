@@ -30,7 +30,7 @@ namespace ChatAsst
 
             public void OnAddButtonMouseDown(object sender, MouseEventArgs e)
             {
-                Owner.hotKeyIcon.Cursor = Cursors.Hand;
+                Owner.minimizePicture.Cursor = Cursors.Hand;
                 Owner.balloonHints.SetToolTip(btnAdd, "添加新的消息文本");
             }
         }

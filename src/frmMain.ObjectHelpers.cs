@@ -65,45 +65,45 @@ namespace ChatAsst {
         /// <summary>
         /// Flips the stored topmost flag first, then reads it back for both the pin picture and the
         /// form's TopMost, so all three agree on the new value. Example: a flag that is true before
-        /// the call becomes false, closeButtonPicture gets GetNotTopmostImage(), and TopMost is set
+        /// the call becomes false, topmostPicture gets GetNotTopmostImage(), and TopMost is set
         /// to false. Reading before writing would show the old state instead.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandlePinButtonClick(object e, EventArgs m) {
             SetIsTopmost(GetAppSettings(), !IsTopmostSetting(GetAppSettings()));
-            SetPictureBoxImage(this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? GetTopmostImage() : GetNotTopmostImage());
+            SetPictureBoxImage(this.topmostPicture, IsTopmostSetting(GetAppSettings()) ? GetTopmostImage() : GetNotTopmostImage());
             SetFormTopMost(this, IsTopmostSetting(GetAppSettings()));
         }
 
         /// <summary>
-        /// Applies the hover look to hotKeyIcon: the #E5E5E5 background, a hand cursor and a
+        /// Applies the hover look to minimizePicture: the #E5E5E5 background, a hand cursor and a
         /// tooltip shown through balloonHints. HandleTrayButtonLeave undoes each of these three
         /// steps, so any hover effect added here needs a matching undo there.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleTrayButtonHover(object e, EventArgs m) {
-            SetControlBackColor(this.hotKeyIcon, ParseHtmlColor("#E5E5E5"));
-            SetControlCursor(this.hotKeyIcon, GetHandCursor());
-            SetToolTip(this.balloonHints, this.hotKeyIcon, "最小化到托盘 (ESC)");
+            SetControlBackColor(this.minimizePicture, ParseHtmlColor("#E5E5E5"));
+            SetControlCursor(this.minimizePicture, GetHandCursor());
+            SetToolTip(this.balloonHints, this.minimizePicture, "最小化到托盘 (ESC)");
         }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleTrayButtonLeave(object e, EventArgs m) {
-            SetControlBackColor(this.hotKeyIcon, GetWhiteColor());
-            SetControlCursor(this.hotKeyIcon, GetArrowCursor());
-            HideToolTip(this.balloonHints, this.hotKeyIcon);
+            SetControlBackColor(this.minimizePicture, GetWhiteColor());
+            SetControlCursor(this.minimizePicture, GetArrowCursor());
+            HideToolTip(this.balloonHints, this.minimizePicture);
         }
 
         /// <summary>
-        /// Applies the same hover look to closeButtonPicture. It reads the topmost flag but never
+        /// Applies the same hover look to topmostPicture. It reads the topmost flag but never
         /// writes it; the flag only chooses the tooltip text, one wording when it is true and the
         /// other when it is false.
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandlePinButtonHover(object e, EventArgs m) {
-            SetControlBackColor(this.closeButtonPicture, ParseHtmlColor("#E5E5E5"));
-            SetControlCursor(this.closeButtonPicture, GetHandCursor());
-            SetToolTip(this.balloonHints, this.closeButtonPicture, IsTopmostSetting(GetAppSettings()) ? "取消置顶" : "窗口置顶");
+            SetControlBackColor(this.topmostPicture, ParseHtmlColor("#E5E5E5"));
+            SetControlCursor(this.topmostPicture, GetHandCursor());
+            SetToolTip(this.balloonHints, this.topmostPicture, IsTopmostSetting(GetAppSettings()) ? "取消置顶" : "窗口置顶");
         }
 
         /// <summary>
@@ -112,9 +112,9 @@ namespace ChatAsst {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandlePinButtonLeave(object e, EventArgs m) {
-            SetControlBackColor(this.closeButtonPicture, GetWhiteColor());
-            SetControlCursor(this.closeButtonPicture, GetArrowCursor());
-            HideToolTip(this.balloonHints, this.closeButtonPicture);
+            SetControlBackColor(this.topmostPicture, GetWhiteColor());
+            SetControlCursor(this.topmostPicture, GetArrowCursor());
+            HideToolTip(this.balloonHints, this.topmostPicture);
         }
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace ChatAsst.Tests
         public void ThePinFlipsAlwaysOnTopAndTheDialogsFollowIt()
         {
             frmMain form = Start();
-            PictureBox pin = Field<PictureBox>(form, "closeButtonPicture");
+            PictureBox pin = Field<PictureBox>(form, "topmostPicture");
             Image before = pin.Image;
 
             Call(pin, "OnMouseClick", Mouse(MouseButtons.Left));
@@ -281,7 +281,7 @@ namespace ChatAsst.Tests
         {
             frmMain form = Start();
 
-            Call(Field<PictureBox>(form, "hotKeyIcon"), "OnMouseClick", Mouse(MouseButtons.Left));
+            Call(Field<PictureBox>(form, "minimizePicture"), "OnMouseClick", Mouse(MouseButtons.Left));
             Assert.False(form.Visible);
 
             form.Show();
@@ -325,7 +325,7 @@ namespace ChatAsst.Tests
         public void HoveringGivesThePicturesAndPlusTheirLooks()
         {
             frmMain form = Start();
-            PictureBox hide = Field<PictureBox>(form, "hotKeyIcon");
+            PictureBox hide = Field<PictureBox>(form, "minimizePicture");
             ToolTip hints = Field<ToolTip>(form, "balloonHints");
 
             Call(hide, "OnMouseEnter", EventArgs.Empty);
@@ -337,8 +337,8 @@ namespace ChatAsst.Tests
             Assert.Equal(Color.White, hide.BackColor);
             Assert.Equal(Cursors.Arrow, hide.Cursor);
 
-            Call(Field<PictureBox>(form, "closeButtonPicture"), "OnMouseEnter", EventArgs.Empty);
-            Assert.Equal("窗口置顶", hints.GetToolTip(Field<PictureBox>(form, "closeButtonPicture")));
+            Call(Field<PictureBox>(form, "topmostPicture"), "OnMouseEnter", EventArgs.Empty);
+            Assert.Equal("窗口置顶", hints.GetToolTip(Field<PictureBox>(form, "topmostPicture")));
 
             Button plus = Field<FlowLayoutPanel>(form, "contentPanel").Controls.Cast<Button>().Last();
             Call(plus, "OnMouseDown", Mouse(MouseButtons.None));

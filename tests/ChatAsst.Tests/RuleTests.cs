@@ -113,7 +113,7 @@ namespace ChatAsst.Tests
             Insert("A/a1/first", "B/b1/second");
             frmMain form = Start();
             ClickClass(form, "B");
-            Call(Field<PictureBox>(form, "closeButtonPicture"), "OnMouseClick", Mouse(MouseButtons.Left));
+            Call(Field<PictureBox>(form, "topmostPicture"), "OnMouseClick", Mouse(MouseButtons.Left));
             string preselected = null;
             OnDialog(false, dialog => { preselected = dialog.Controls["cbClass"].Text; dialog.Close(); });
             ClickPlus(form);
