@@ -131,16 +131,16 @@ namespace ChatAsst
             {
                 case 1:
                     {
-                        this.menuItemCategory.Checked = true;
+                        this.copiedMinimizeItem.Checked = true;
                     }
                     break;
                 case 2:
                     {
-                        this.menuItemRoot.Checked = true;
+                        this.copiedHideItem.Checked = true;
                     }
                     break;
                 default:
-                    this.menuItemMessage.Checked = true;
+                    this.copiedNoneItem.Checked = true;
                     break;
             }
         }
@@ -150,9 +150,9 @@ namespace ChatAsst
         /// </summary>
         private void OnCopiedNoneClick(object e, EventArgs m)
         {
-            this.menuItemMessage.Checked = true;
-            this.menuItemCategory.Checked = false;
-            this.menuItemRoot.Checked = false;
+            this.copiedNoneItem.Checked = true;
+            this.copiedMinimizeItem.Checked = false;
+            this.copiedHideItem.Checked = false;
             Properties.Settings.Default.CopiedEvent = 0;
         }
         
@@ -161,9 +161,9 @@ namespace ChatAsst
         /// </summary>
         private void OnCopiedMinimizeClick(object e, EventArgs m)
         {
-            this.menuItemMessage.Checked = false;
-            this.menuItemCategory.Checked = true;
-            this.menuItemRoot.Checked = false;
+            this.copiedNoneItem.Checked = false;
+            this.copiedMinimizeItem.Checked = true;
+            this.copiedHideItem.Checked = false;
             Properties.Settings.Default.CopiedEvent = 1;
         }
         
@@ -172,9 +172,9 @@ namespace ChatAsst
         /// </summary>
         private void OnCopiedHideClick(object e, EventArgs m)
         {
-            this.menuItemMessage.Checked = false;
-            this.menuItemCategory.Checked = false;
-            this.menuItemRoot.Checked = true;
+            this.copiedNoneItem.Checked = false;
+            this.copiedMinimizeItem.Checked = false;
+            this.copiedHideItem.Checked = true;
             Properties.Settings.Default.CopiedEvent = 2;
         }
         

@@ -84,7 +84,7 @@ namespace ChatAsst.Tests
             form.WindowState = FormWindowState.Normal;
             Settings.Default.CopiedEvent = 2;
             SelectMessage(form, "first");
-            Field<ToolStripMenuItem>(form, "contactMenuItem").PerformClick();
+            Field<ToolStripMenuItem>(form, "copyMessageItem").PerformClick();
             Assert.Equal("first", Clipboard.GetText());
             Assert.False(form.Visible);
         }
@@ -94,16 +94,16 @@ namespace ChatAsst.Tests
         {
             Insert("A/a1/first");
             frmMain form = Start();
-            Field<ToolStripMenuItem>(form, "menuItemRoot").PerformClick();
+            Field<ToolStripMenuItem>(form, "copiedHideItem").PerformClick();
             Assert.Equal(2, Settings.Default.CopiedEvent);
             form.Dispose();
 
             frmMain next = Start();
             SelectMessage(next, "first");
-            Call(Field<ContextMenuStrip>(next, "contactContextMenu"), "OnOpening", new CancelEventArgs());
+            Call(Field<ContextMenuStrip>(next, "messageContextMenu"), "OnOpening", new CancelEventArgs());
 
-            Assert.True(Field<ToolStripMenuItem>(next, "menuItemRoot").Checked);
-            Assert.False(Field<ToolStripMenuItem>(next, "menuItemMessage").Checked);
+            Assert.True(Field<ToolStripMenuItem>(next, "copiedHideItem").Checked);
+            Assert.False(Field<ToolStripMenuItem>(next, "copiedNoneItem").Checked);
         }
 
         [Fact]
@@ -138,7 +138,7 @@ namespace ChatAsst.Tests
             SelectMessage(form, "first");
             var said = AnswerMessageBox(DialogResult.Yes);
 
-            Field<ToolStripMenuItem>(form, "contactDeleteItem").PerformClick();
+            Field<ToolStripMenuItem>(form, "deleteMessageItem").PerformClick();
 
             Assert.Equal("真的要删除选中消息？", said());
             Assert.Equal(new[] { "A/a1/second" }, Rows());

@@ -62,7 +62,7 @@ namespace ChatAsst.Tests
                 Fill(dialog, null, null, "changed");
                 dialog.Close();
             });
-            Field<ToolStripMenuItem>(form, "contactRenameItem").PerformClick();
+            Field<ToolStripMenuItem>(form, "editMessageItem").PerformClick();
 
             Assert.Equal("数据更新失败！免费版限制20条数据！", insertSaid());
             Assert.Equal("数据更新失败！免费版限制20条数据！", updateSaid());
@@ -92,7 +92,7 @@ namespace ChatAsst.Tests
             Insert("A/a1/first");
             frmMain form = Start();
             TreeView tree = Field<TreeView>(form, "messageTree");
-            ContextMenuStrip messageMenu = Field<ContextMenuStrip>(form, "contactContextMenu");
+            ContextMenuStrip messageMenu = Field<ContextMenuStrip>(form, "messageContextMenu");
             ContextMenuStrip classMenu = Field<ContextMenuStrip>(form, "categoryContextMenu");
 
             tree.SelectedNode = tree.Nodes[0];
