@@ -76,7 +76,7 @@ namespace ChatAsst
         /// </summary>
         private void OnEscapeKeyPress(object e, KeyPressEventArgs m)
         {
-            if ((int)m.KeyChar == 27)
+            if (m.KeyChar == 27)
             {
                 this.Hide();
             }

@@ -123,7 +123,7 @@ namespace ChatAsst {
         /// </summary>
         [MethodImpl(MethodImplOptions.NoInlining)]
         private void HandleScrollPanelMouseWheel(object e, MouseEventArgs m) {
-            VScrollProperties verticalScroll = (VScrollProperties)GetVerticalScroll(this.contentPanel2);
+            VScrollProperties verticalScroll = GetVerticalScroll(this.contentPanel2);
             // The division runs before the multiply. A delta of 120 with 3 lines gives 120 / 10 *
             // 3 = 36, so one notch away from the user lowers Value by 36, and a notch toward the
             // user (delta -120) raises it by 36. Deltas from -9 to 9, which fine-grained wheels

@@ -215,7 +215,7 @@ namespace ChatAsst
 
             strSql = string.Format("SELECT distinct category FROM ax_message WHERE class = '{0}'", EscapeSql(cbClass.Text.Trim()));
 
-            var ds = (DataSet)SystemHelpers.NativeHelper.ExecuteDataSetQuery(strSql);
+            var ds = SystemHelpers.NativeHelper.ExecuteDataSetQuery(strSql);
             if (ds.Tables.Count <= 0)
             {
                 return;
@@ -232,7 +232,7 @@ namespace ChatAsst
             this.Icon = Properties.Resources.logo;
             this.TopMost = Properties.Settings.Default.IsTopmost;
 
-            var dsClass = (DataSet)SystemHelpers.NativeHelper.ExecuteDataSetQuery("SELECT distinct class FROM ax_message");
+            var dsClass = SystemHelpers.NativeHelper.ExecuteDataSetQuery("SELECT distinct class FROM ax_message");
             if (dsClass.Tables.Count > 0)
             {
                 cbClass.DataSource = dsClass.Tables[0];
@@ -251,7 +251,7 @@ namespace ChatAsst
                 this.Text = "更新消息#" + m_nMid.ToString();
                 btnSave.Text = "更新(&S)";
                 string strSql = "SELECT class,category,content FROM ax_message WHERE mid=" + m_nMid.ToString();
-                var dsMessage = (DataSet)SystemHelpers.NativeHelper.ExecuteDataSetQuery(strSql);
+                var dsMessage = SystemHelpers.NativeHelper.ExecuteDataSetQuery(strSql);
 
                 if (dsMessage.Tables.Count <= 0)
                 {

@@ -39,7 +39,7 @@ namespace ChatAsst
 		{
 			Icon = Resources.logo;
 			TopMost = Settings.Default.IsTopmost;
-			HotKeySetting hotKeySetting = (HotKeySetting)HotKey.LoadHotKey("MyHotKey");
+			HotKeySetting hotKeySetting = HotKey.LoadHotKey("MyHotKey");
 			tbHotKey.Text = hotKeySetting.ToString();
 		}
 
