@@ -94,11 +94,9 @@ namespace ChatAsst
 
 		protected override bool ProcessCmdKey(ref Message msg, Keys keyData)
 		{
-			int msg2 = msg.Msg;
-			if (msg2 == 256 || msg2 == 260)
+			if (msg.Msg == 256 || msg.Msg == 260)
 			{
-				Keys keys = keyData;
-				if (keys == (Keys.C | Keys.Control))
+				if (keyData == (Keys.C | Keys.Control))
 				{
 					if (this.messageTree.SelectedNode == null)
 					{
@@ -109,7 +107,7 @@ namespace ChatAsst
 						this.CopySelectedMessage(this.messageTree.SelectedNode.Text);
 					}
 				}
-				else if (keys == (Keys.E | Keys.Control))
+				else if (keyData == (Keys.E | Keys.Control))
 				{
 					if (this.messageTree.SelectedNode == null)
 					{
