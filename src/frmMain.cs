@@ -190,7 +190,7 @@ namespace ChatAsst
 
 		protected override void WndProc(ref Message m)
 		{
-			if (m.Msg == NativeHelper.ShowMessageId || m.Msg == 786)
+			if (m.Msg == NativeHelper.ShowMessageId || m.Msg == HotKey.WM_HOTKEY)
 			{
 				if (this.Visible && this.WindowState != FormWindowState.Minimized)
 				{
