@@ -116,7 +116,7 @@ namespace ChatAsst
             btnSave.TabIndex = 4;
             btnSave.Text = "保存(&S)";
             btnSave.UseVisualStyleBackColor = true;
-            btnSave.Click += new EventHandler(delegate { initEvent(); });
+            btnSave.Click += new EventHandler(delegate { saveMessage(); });
             
 
 
@@ -164,7 +164,7 @@ namespace ChatAsst
             return strValue.Replace("'", "''");
         }
 
-        private void initEvent()
+        private void saveMessage()
         {
             string strSql = "";
 
