@@ -40,7 +40,7 @@ namespace ChatAsst
 
         // NONCLIENTMETRICS：先读出当前值（含字体），只改滚动条宽度后写回
         [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode)]
-        private struct ScrollInfo
+        private struct NonClientMetrics
         {
             public uint Size;
             public int BorderWidth;
@@ -62,8 +62,8 @@ namespace ChatAsst
 
         public static bool SetSystemScrollBarWidth(int width)
         {
-            ScrollInfo info = new ScrollInfo();
-            info.Size = (uint)Marshal.SizeOf(typeof(ScrollInfo));
+            NonClientMetrics info = new NonClientMetrics();
+            info.Size = (uint)Marshal.SizeOf(typeof(NonClientMetrics));
 
             IntPtr ptr = Marshal.AllocHGlobal(Marshal.SizeOf(info));
             Marshal.StructureToPtr(info, ptr, false);
@@ -71,7 +71,7 @@ namespace ChatAsst
             bool result = SystemParametersInfo(SPI_GETNONCLIENTMETRICS, info.Size, ptr, 0);
             if (result)
             {
-                info = (ScrollInfo)Marshal.PtrToStructure(ptr, typeof(ScrollInfo));
+                info = (NonClientMetrics)Marshal.PtrToStructure(ptr, typeof(NonClientMetrics));
                 info.ScrollWidth = width;
                 info.ScrollHeight = width;
                 Marshal.StructureToPtr(info, ptr, false);
