@@ -46,23 +46,18 @@ namespace ChatAsst
 		{
 			if (m.Button == MouseButtons.Left)
 			{
-				Point mousePosition;
 				if (this.Cursor == Cursors.SizeNWSE)
 				{
-					mousePosition = Control.MousePosition;
-					this.Width = mousePosition.X - this.Left;
-					mousePosition = Control.MousePosition;
-					this.Height = mousePosition.Y - this.Top;
+					this.Width = Control.MousePosition.X - this.Left;
+					this.Height = Control.MousePosition.Y - this.Top;
 				}
 				else if (this.Cursor == Cursors.SizeWE)
 				{
-					mousePosition = Control.MousePosition;
-					this.Width = mousePosition.X - this.Left;
+					this.Width = Control.MousePosition.X - this.Left;
 				}
 				else if (this.Cursor == Cursors.SizeNS)
 				{
-					mousePosition = Control.MousePosition;
-					this.Height = mousePosition.Y - this.Top;
+					this.Height = Control.MousePosition.Y - this.Top;
 				}
 			}
 			Point point = m.Location;
